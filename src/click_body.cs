@@ -2,11 +2,12 @@
  * Records where and when a participant clicks on a body image. The start button enables the body
  * and sets the time origin. Each body click appends world x, world y and the seconds since start
  * to three lists. The first body click reveals the done button, and done hides both the body and
- * itself. Start must be pressed before body clicks for the times to be measured from it.
+ * itself and stores one Embody record per click. Start must be pressed before body clicks for the times to be measured from it.
  */
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using Proyecto26;
 
 public class click_body : MonoBehaviour
 {
@@ -87,6 +88,8 @@ public class click_body : MonoBehaviour
 
         for(int i = 0; i < posx.Count; i++)
         {
+            Embody click = new Embody(DBManager.user_id, DBManager.username, time[i], posx[i], posy[i], "nan", 0, 0, "body", "nan");
+            RestClient.Post<Embody>(DBManager.og_path + "embody/.json", click);
         }
     }
 

@@ -2,12 +2,8 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
-using GoogleSheetsForUnity;
 using TMPro;
 using System.Collections.Generic;
-using Firebase;
-using Firebase.Auth;
-using Firebase.Extensions;
 using Proyecto26;
 using Newtonsoft.Json;
 

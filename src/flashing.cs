@@ -67,6 +67,8 @@ public class flashing : MonoBehaviour
 
         yield return null;
 
+        todb(scene);
+
         if (scene == 1) // if this is prechat flash then load the chat
         {
             task = "prechat";
@@ -129,7 +131,7 @@ public class flashing : MonoBehaviour
     void Start()
     {
         
-        StartCoroutine(postflash());
+        StartCoroutine(flash());
     }
 
 

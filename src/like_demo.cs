@@ -4,7 +4,6 @@ using TMPro;
 using Random=System.Random;
 using Newtonsoft.Json;
 using Proyecto26;
-using FirebaseWebGL.Scripts.FirebaseBridge;
 
 public class like_demo : MonoBehaviour
 

@@ -145,7 +145,7 @@ public class load_new_msgs : MonoBehaviour
             float t_start = TimeManager.Instance.GlobalTime;
             float t_start_time = Time.realtimeSinceStartup;
 
-            for (int n = 1; n < l + 2; n++)
+            for (int n = 1; n < l + 1; n++)
             {
                 all_like_buttons[1].animate(n);
                 float time_stamp = Time.realtimeSinceStartup;

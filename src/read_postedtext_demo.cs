@@ -1,7 +1,7 @@
 /*
  * Drives a prompt-text version of the chat tour. addToFeed posts the typed message to the feed if
- * it contains a letter, and the prompt then asks the user to like it. Once check_if_liked sees six
- * or more clicks on the first tagged post, it describes the online users window and starts
+ * it contains a letter, and the prompt then asks the user to like it. Once check_if_liked sees the
+ * first tagged post's like limit reached, it describes the online users window and starts
  * feelings_demo. feelings_demo hides the prompt after 2 seconds and chains to feelings_pop, which
  * opens the popup 2 seconds later through its feelings_demo component.
  */
@@ -100,11 +100,11 @@ public class read_postedtext_demo : MonoBehaviour
 
 	}
 
-	private void check_if_liked()
+	public void check_if_liked()
     {
-		// Compares the user's click count on the first tagged post with 6, the minimum the prompt
-		// text asks for; this throws if no post is tagged.
-		if (GameObject.FindGameObjectsWithTag("post")[0].GetComponentInChildren<like_demo>().number_clicked_by_user >= 6)
+		// Checks whether the user's clicks on the first tagged post have reached the like limit;
+		// this throws if no post is tagged.
+		if (GameObject.FindGameObjectsWithTag("post")[0].GetComponentInChildren<like_demo>().did_it_reach_5)
         {
 			icon.GetComponent<Image>().color = Color.green;
 			promptTitle.text = "Online users window";

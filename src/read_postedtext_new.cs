@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Random=System.Random;
 using Proyecto26;
 using Newtonsoft.Json;
-using FirebaseWebGL.Scripts.FirebaseBridge;
 using UnityEngine.Networking;
 using System ;
 

@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using UnityEngine.SceneManagement;
 using UnityEngine.Networking;
 using System;
-using FirebaseWebGL.Scripts.FirebaseBridge;
 
 //This script creates a new user, assigns user id, and shuffles the prompts.
 public class register_new : MonoBehaviour
