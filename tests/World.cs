@@ -13,6 +13,8 @@ using UnityEngine;
 public sealed class World : IDisposable
 {
     static readonly HttpClient http = new HttpClient();
+    public static readonly List<(System.Reflection.FieldInfo, object)> firstValues =
+        typeof(DBManager).GetFields().Select(f => (f, Copy(f.GetValue(null)))).ToList();
     public readonly List<string> log = new List<string>();
     public readonly Player player;
     readonly WebApplication server;
@@ -29,7 +31,7 @@ public sealed class World : IDisposable
         Environment.SetEnvironmentVariable("UNITY_STUB_SERVER", url);
 
         Engine.Reset();
-        typeof(DBManager).TypeInitializer.Invoke(null, null);
+        foreach (var (field, value) in firstValues) field.SetValue(null, Copy(value));
         Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
         Engine.Output = log.Add;
         player = new Player();
@@ -60,6 +62,13 @@ public sealed class World : IDisposable
         for (int i = 0; i < seconds * 30 && !condition(); i++) player.Frame();
         return condition();
     }
+
+    static object Copy(object value) => value switch
+    {
+        Array array => array.Clone(),
+        List<int> list => new List<int>(list),
+        _ => value
+    };
 
     public void Dispose()
     {
