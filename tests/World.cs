@@ -50,7 +50,12 @@ public sealed class World : IDisposable
 
     string url_of(string address) => url + "/" + address.Substring(address.IndexOf("://") + 3);
 
-    public JToken Get(string address) => JToken.Parse(http.GetStringAsync(url_of(address)).Result);
+    // Reads the database once the requests in flight have completed.
+    public JToken Get(string address)
+    {
+        player.Frame();
+        return JToken.Parse(http.GetStringAsync(url_of(address)).Result);
+    }
 
     public void Put(string address, object value) =>
         http.PutAsync(url_of(address), new StringContent(JsonConvert.SerializeObject(value), Encoding.UTF8, "application/json")).Result.EnsureSuccessStatusCode();
