@@ -62,4 +62,70 @@ public class ChatTests
         Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 200));
         Assert.Equal(2, DBManager.prompt_id);
     }
+
+    [Fact]
+    public void The_confederate_reads_the_subjects_post_gets_reply_suggestions_and_sends_one()
+    {
+        using var world = Chat(1, "chat_exp");
+        Assert.Equal("Anonymous ABC", DBManager.username);
+        world.Put(Room + "posts/0/1.json", new ChatMsg("alice", "I think summer is the best", 0, 0, 2, 1, 0, "nan", "par1", 0, 0));
+
+        Assert.True(world.Until(() => GameObject.FindGameObjectsWithTag("options").Length == 3, 10));
+        Assert.Equal("I think summer is the best", Post(0)[1].text);
+        Assert.Equal(3, world.Get(Room + "gpt.json").Children().Count());
+        string suggestion = Player.Find("option").GetComponentInChildren<TMP_Text>().text;
+        world.player.Click("option");
+        world.player.Key(KeyCode.Return);
+
+        var reply = world.Get(Room + "posts/0/2.json");
+        Assert.Equal("<lowercase>" + suggestion + "</lowercase>", (string)reply["text"]);
+        Assert.Equal(3, (int)reply["userID"]);
+        Assert.Empty(GameObject.FindGameObjectsWithTag("options"));
+    }
+
+    [Fact]
+    public void After_a_chat_come_feelings_two_likability_ratings_the_saved_events_and_the_next_prompt()
+    {
+        using var world = Chat(2, "chat_fmri");
+        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 190));
+        world.player.Key(KeyCode.RightArrow);
+        world.player.Key(KeyCode.Return);
+        Assert.True(world.Until(() => world.Shown("lik_ques") == "how much did you like the other user?", 10));
+        world.player.Key(KeyCode.RightArrow);
+        world.player.Key(KeyCode.RightArrow);
+        world.player.Frame();
+        Assert.Equal("7", world.Shown("lik_value"));
+        world.player.Key(KeyCode.Return);
+        Assert.True(world.Until(() => world.Shown("lik_ques") == "how much do you think they liked you?", 10));
+        world.player.Key(KeyCode.Return);
+
+        Assert.True(world.Until(() => world.Shown("question") != null && Player.Find("mod") != null, 10));
+        Assert.Equal("You will be chatting on the question: " + DBManager.prompts[1, 0], world.Shown("mod_text"));
+        Assert.Equal(new[] { "happy", "vhappy", "done" }, world.Get(Room + "feelings/1/alice.json").Children().Select(f => (string)f.First["emoji"]));
+        Assert.Equal(6, world.Get(Room + "likability/1.json").Children().Count());
+        string csv = File.ReadAllText(Path.Combine(Application.persistentDataPath, "par1_events_block0_chat_1.csv"));
+        Assert.Contains(",likability,7,", csv);
+        Assert.Contains(",likabilityRev,5,", csv);
+        Assert.Equal(csv.Trim().Split('\n').Length - 1, world.Get(Room + "events/1.json").Children().Count());
+    }
+
+    [Fact]
+    public void After_the_last_prompt_and_its_break_the_participant_is_thanked_and_sees_the_last_images()
+    {
+        using var world = Chat(2, "chat_fmri", 7);
+        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 190));
+        world.player.Key(KeyCode.Return);
+        Assert.True(world.Until(() => Player.Find("likability") != null, 10));
+        world.player.Key(KeyCode.Return);
+        Assert.True(world.Until(() => world.Shown("lik_ques") == "how much do you think they liked you?", 10));
+        world.player.Key(KeyCode.Return);
+        Assert.True(world.Until(() => world.Shown("mod_text") == "Break time.", 10));
+        world.player.Key(KeyCode.LeftControl);
+        world.player.Key(KeyCode.Alpha5);
+        world.player.Wait(1.5f);
+        world.player.Key(KeyCode.LeftShift);
+
+        Assert.True(world.Until(() => world.Shown("mod_text") == "Thank you for participating! The chats in this session are now over.", 10));
+        Assert.True(world.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "flashing_imgs2", 10));
+    }
 }
