@@ -56,6 +56,7 @@ public class Player
     public void Start(string scene = null)
     {
         Engine.LoadSceneNow(scene == null ? 0 : Scenes.Index(scene));
+        Frame();
     }
 
     public void Frame()
