@@ -38,7 +38,7 @@ public class StubServer
             if (path == "unity_webgl/servertime.php")
                 answer = DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString();
             else if (method == "POST" && (path == "sqlconnect/add_friends.php" || path == "sqlconnect/remove_friends.php"))
-                answer = Friends(path.EndsWith("add_friends.php"), context.Request.Form);
+                answer = Friends(path.EndsWith("add_friends.php"), Microsoft.AspNetCore.WebUtilities.QueryHelpers.ParseQuery(body));
             else if (host.EndsWith(".firebaseio.com") && path.EndsWith(".json"))
                 answer = Database(host, method, path.Substring(0, path.Length - 5), body, out status);
             else if (method == "POST" && path == "v1/chat/completions")
@@ -53,7 +53,7 @@ public class StubServer
         await context.Response.WriteAsync(answer);
     }
 
-    string Friends(bool add, IFormCollection form)
+    string Friends(bool add, Dictionary<string, Microsoft.Extensions.Primitives.StringValues> form)
     {
         string user = form["user_id"];
         if (!friends.TryGetValue(user, out SortedSet<int> set)) friends[user] = set = new SortedSet<int>();
