@@ -81,6 +81,11 @@ public class ChatTests
         Assert.Equal("<lowercase>" + suggestion + "</lowercase>", (string)reply["text"]);
         Assert.Equal(3, (int)reply["userID"]);
         Assert.Empty(GameObject.FindGameObjectsWithTag("options"));
+
+        world.Put(DBManager.main_path + "done/.json", new Chatdone(1, 1, 5, 0, 0));
+        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 2));
+        world.player.Key(KeyCode.Return);
+        Assert.True(world.Until(() => world.Shown("mod_text") == "You will be chatting on the question: " + DBManager.prompts[1, 0], 2));
     }
 
     [Fact]
@@ -127,5 +132,29 @@ public class ChatTests
 
         Assert.True(world.Until(() => world.Shown("mod_text") == "Thank you for participating! The chats in this session are now over.", 10));
         Assert.True(world.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name == "flashing_imgs2", 10));
+    }
+
+    [Fact]
+    public void Only_two_returns_within_a_second_send_a_message()
+    {
+        using var world = Chat(2, "chat_fmri");
+        world.player.Type("UserField", "hello");
+        world.player.Key(KeyCode.Return);
+        world.player.Wait(1.2f);
+        world.player.Key(KeyCode.Return);
+        world.player.Frame();
+        Assert.Equal(0, Posts());
+        world.player.Key(KeyCode.Return);
+        Assert.Equal(1, Posts());
+    }
+
+    [Fact]
+    public void A_chat_ends_by_time_once_the_chat_time_and_the_like_window_are_over()
+    {
+        using var world = Chat(2, "chat_fmri");
+        world.player.Wait(DBManager.chat_time * 60 + DBManager.t_like - 1);
+        Assert.Equal("chat", Player.Find("canvas").GetComponent<time_mod>().task);
+        world.player.Wait(1.1f);
+        Assert.Equal("feels", Player.Find("canvas").GetComponent<time_mod>().task);
     }
 }
