@@ -281,7 +281,14 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string persistentDataPath { get; set; } = "persistentData";
+        static string dataPath = "persistentData";
+
+        // The player sets the folder; like Unity's, it always exists.
+        public static string persistentDataPath
+        {
+            get => System.IO.Directory.CreateDirectory(dataPath).FullName;
+            set => dataPath = value;
+        }
         public static bool runInBackground { get; set; }
         public static void OpenURL(string url) => Engine.Output("Application.OpenURL: " + url);
         public static void Quit() => Engine.Output("Application.Quit called");
