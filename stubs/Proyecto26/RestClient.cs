@@ -19,12 +19,8 @@ namespace Proyecto26
 
     public class RequestException : Exception
     {
-        public long StatusCode;
-        public string Response;
-        public RequestException(string message, long statusCode, string response) : base(message)
+        public RequestException(string message) : base(message)
         {
-            StatusCode = statusCode;
-            Response = response;
         }
     }
 
@@ -106,7 +102,7 @@ namespace Proyecto26
             {
                 if (request.result != UnityWebRequest.Result.Success)
                 {
-                    promise.Reject(new RequestException(request.error, request.responseCode, request.downloadHandler.text));
+                    promise.Reject(new RequestException(request.error));
                     return;
                 }
                 T result;

@@ -25,7 +25,7 @@ namespace UnityEngine
         static int pendingScene = -1;
 
         // Leaves the engine as it is before the first scene: no objects, clock and input at zero.
-        public static void Reset(int seed = 0)
+        public static void Reset()
         {
             foreach (GameObject go in WorldObjects().ToList()) MarkDestroyed(go);
             activeScene = new Scene("", -1);
@@ -37,7 +37,7 @@ namespace UnityEngine
             clock = 0;
             frameCount = 0;
             Input.Reset();
-            Random.state = new System.Random(seed);
+            Random.state = new System.Random(0);
         }
 
         public static void LoadSceneNow(int index)

@@ -12,7 +12,7 @@ namespace UnityEngine
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
     }
 
-    public enum EventType { KeyDown, KeyUp, Repaint }
+    public enum EventType { KeyDown, Repaint }
 
     public class Event
     {
@@ -82,7 +82,6 @@ namespace UnityEngine
             this.z = z;
         }
         public static Vector3 one => new Vector3(1, 1, 1);
-        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
     public struct Quaternion
