@@ -81,7 +81,7 @@ namespace UnityEngine
                 }
             }
             foreach (MonoBehaviour b in Behaviours())
-                if (b.started && b.enabled && b.gameObject.activeInHierarchy && !b.destroyed) Send(b, "Update");
+                if (Runs(b)) Send(b, "Update");
 
             foreach (Coroutine c in coroutines.ToList())
             {
@@ -98,7 +98,7 @@ namespace UnityEngine
             {
                 Event.current = e;
                 foreach (MonoBehaviour b in Behaviours())
-                    if (b.started && b.enabled && b.gameObject.activeInHierarchy && !b.destroyed) Send(b, "OnGUI");
+                    if (Runs(b)) Send(b, "OnGUI");
             }
 
             foreach (Object o in destroyQueue.ToList()) Remove(o);
@@ -118,6 +118,9 @@ namespace UnityEngine
             all.Add(go);
             foreach (Transform child in go.transform.children) AddTree(child.gameObject, all);
         }
+
+        // Update and OnGUI go only to started, enabled behaviours on objects active in the hierarchy.
+        static bool Runs(MonoBehaviour b) => b.started && b.enabled && b.gameObject.activeInHierarchy && !b.destroyed;
 
         static List<MonoBehaviour> Behaviours() =>
             WorldObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
