@@ -39,7 +39,7 @@ public static class DBManager
         { "Should social media be regulated?", "Is working from home better than working at the office?", "Should college be free?", "Are video games good for children?" },
         { "Should cars be banned from city centres?", "Is space exploration worth its cost?", "Should homework be abolished?", "Should voting be mandatory?" }
     };
-    public static int[] order1 = { 0, 1, 0, 1, 1, 0, 1, 0 };
+    public static int[] order1 = { 0, 0, 0, 0, 1, 1, 1, 1 };
     public static int[] order2 = { 0, 1, 1, 0, 0, 1, 1, 0 };
 
     public static string[,] prompts_demo = { { "What is your favourite season and why?" } };

@@ -44,7 +44,7 @@ public class BreakAndPauseTests
     }
 
     [Fact]
-    public void The_pause_menu_pauses_resumes_and_restarts_the_chat_and_the_block_in_a_new_room()
+    public void The_pause_menu_pauses_resumes_and_restarts_the_chat_in_a_new_room()
     {
         using var world = Subject(0);
         Assert.True(world.Until(() => Player.Find("mod") != null, 7));
@@ -64,16 +64,26 @@ public class BreakAndPauseTests
         Assert.True(world.player.Click("RestartCurrentChat"));
         Assert.True(world.Until(() => world.log.Count(l => l == "scene chat_fmri loaded") == 2, 30));
         Assert.Equal(2, DBManager.chatroom);
+        Assert.Equal(new[] { "pause", "resume", "pause", "restart_chat" },
+            world.Get("https://your-project-chat1.firebaseio.com/pauseEvents.json").Children().Select(p => (string)p.First["eventType"]));
+    }
 
+    [Fact]
+    public void Restarting_the_block_from_its_second_chat_goes_back_to_its_first_prompt_in_a_new_room()
+    {
+        using var world = Subject(1);
+        DBManager.ids = new[] { 1, 0 };
         Assert.True(world.Until(() => Player.Find("mod") != null, 7));
         world.player.Key(KeyCode.Return);
         world.player.Wait(1);
         world.player.Click("pauseButton");
         Assert.True(world.Until(() => Player.Find("RestartBlock") != null, 3));
         Assert.True(world.player.Click("RestartBlock"));
-        Assert.True(world.Until(() => world.log.Count(l => l == "scene chat_fmri loaded") == 3, 30));
-        Assert.Equal(3, DBManager.chatroom);
-        Assert.Equal(new[] { "pause", "resume", "pause", "restart_chat" },
-            world.Get("https://your-project-chat1.firebaseio.com/pauseEvents.json").Children().Select(p => (string)p.First["eventType"]));
+        Assert.True(world.Until(() => world.log.Count(l => l == "scene chat_fmri loaded") == 2, 30));
+
+        Assert.True(world.Until(() => Player.Find("mod") != null, 7));
+        Assert.Equal("You will be chatting on the question: " + DBManager.prompts[0, 0], world.Shown("mod_text"));
+        var done = world.Get(Main + "done.json");
+        Assert.Equal((0, 2, 0, 0), ((int)done["pid"], (int)done["room"], (int)done["id1"], (int)done["id2"]));
     }
 }

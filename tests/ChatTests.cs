@@ -29,7 +29,7 @@ public class ChatTests
     public void The_subject_posts_with_two_returns_rates_karma_reads_the_reply_gives_likes_and_receives_likes()
     {
         using var world = Chat(2, "chat_fmri", 1);
-        Assert.Equal(DBManager.prompts[1, 0], world.Shown("question"));
+        Assert.Equal(DBManager.prompts[0, 0], world.Shown("question"));
         world.player.Wait(31);
         world.player.Type("UserField", "Remote work, for sure");
         world.player.Key(KeyCode.Return);
@@ -85,7 +85,7 @@ public class ChatTests
         world.Put(DBManager.main_path + "done/.json", new Chatdone(1, 1, 5, 0, 0));
         Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 2));
         world.player.Key(KeyCode.Return);
-        Assert.True(world.Until(() => world.Shown("mod_text") == "You will be chatting on the question: " + DBManager.prompts[1, 0], 2));
+        Assert.True(world.Until(() => world.Shown("mod_text") == "You will be chatting on the question: " + DBManager.prompts[0, 0], 2));
     }
 
     [Fact]
@@ -105,7 +105,7 @@ public class ChatTests
         world.player.Key(KeyCode.Return);
 
         Assert.True(world.Until(() => world.Shown("question") != null && Player.Find("mod") != null, 10));
-        Assert.Equal("You will be chatting on the question: " + DBManager.prompts[1, 0], world.Shown("mod_text"));
+        Assert.Equal("You will be chatting on the question: " + DBManager.prompts[0, 1], world.Shown("mod_text"));
         Assert.Equal(new[] { "happy", "vhappy", "done" }, world.Get(Room + "feelings/1/alice.json").Children().Select(f => (string)f.First["emoji"]));
         Assert.Equal(6, world.Get(Room + "likability/1.json").Children().Count());
         string csv = File.ReadAllText(Path.Combine(Application.persistentDataPath, "par1_events_block0_chat_1.csv"));
@@ -125,6 +125,9 @@ public class ChatTests
         Assert.True(world.Until(() => world.Shown("lik_ques") == "how much do you think they liked you?", 10));
         world.player.Key(KeyCode.Return);
         Assert.True(world.Until(() => world.Shown("mod_text") == "Break time.", 10));
+        var likability = world.Get(Room + "likability/8.json").Children().Select(l => l.First).ToList();
+        Assert.Equal(4, likability.Count);
+        Assert.All(likability, l => Assert.Equal((DBManager.order1[7], DBManager.order2[7]), ((int)l["order1"], (int)l["order2"])));
         world.player.Key(KeyCode.LeftControl);
         world.player.Key(KeyCode.Alpha5);
         world.player.Wait(1.5f);

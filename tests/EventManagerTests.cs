@@ -15,7 +15,7 @@ public class EventManagerTests
         string[] lines = EventManager.Instance.SerializeEventsToCsv().TrimEnd().Split('\n');
 
         Assert.Equal("chatID,blockID,order1,order2,eventID,eventType,value,t0,t1,t0_time,t1_time", lines[0]);
-        Assert.Equal("1,2,1,1,5,msgSent,\"yes, I agree\",0,1.5,2,3.5", lines[1]);
+        Assert.Equal("1,2,0,1,5,msgSent,\"yes, I agree\",0,1.5,2,3.5", lines[1]);
         Assert.Equal("8,2,-1,-1,0,5,nan,0,0,0,0", lines[2]);
     }
 }
