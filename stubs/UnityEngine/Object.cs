@@ -69,18 +69,17 @@ namespace UnityEngine
         // lie inside the cloned hierarchy at their clones.
         static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            for (Type t = from.GetType(); t != typeof(Component); t = t.BaseType)
-            {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (IsSerialized(f))
-                        f.SetValue(to, MapValue(f.GetValue(from), map));
-                }
-            }
+            foreach (FieldInfo f in SerializedFields(from))
+                f.SetValue(to, MapValue(f.GetValue(from), map));
         }
 
-        internal static bool IsSerialized(FieldInfo f) =>
-            (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly;
+        internal static IEnumerable<FieldInfo> SerializedFields(Component component)
+        {
+            for (Type t = component.GetType(); t != typeof(Component); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly)
+                        yield return f;
+        }
 
         internal static object MapValue(object value, Dictionary<Object, Object> map)
         {
@@ -181,16 +180,13 @@ namespace UnityEngine
         // As Unity's serializer does, a serialized string, list or array field is never null.
         static void InitializeSerialized(Component component)
         {
-            for (Type t = component.GetType(); t != typeof(Component); t = t.BaseType)
+            foreach (FieldInfo f in SerializedFields(component))
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!IsSerialized(f) || f.GetValue(component) != null) continue;
-                    Type type = f.FieldType;
-                    if (type == typeof(string)) f.SetValue(component, "");
-                    else if (type.IsArray) f.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
-                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(component, Activator.CreateInstance(type));
-                }
+                if (f.GetValue(component) != null) continue;
+                Type type = f.FieldType;
+                if (type == typeof(string)) f.SetValue(component, "");
+                else if (type.IsArray) f.SetValue(component, Array.CreateInstance(type.GetElementType(), 0));
+                else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(component, Activator.CreateInstance(type));
             }
         }
 
