@@ -1,6 +1,6 @@
 /*
- * Enumerates k-element combinations of 1..n by recursive backtracking over static lists shared by
- * every call.
+ * Enumerates k-element combinations of 1..n by recursive backtracking over a static scratch list;
+ * makeCombi returns a new list holding a copy of each combination.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,7 @@ class Combs2
         // Pushing this vector to a vector of vector
         if (k == 0)
         {
-            ans.Add(tmp);
+            ans.Add(new List<int>(tmp));
             return;
         }
 
@@ -32,9 +32,10 @@ class Combs2
         }
     }
 
-    static public List<int> makeCombi(int n, int k)
+    static public List<List<int>> makeCombi(int n, int k)
     {
+		ans = new List<List<int>>();
 		makeCombiUtil(n, 1, k);
-		return tmp;
+		return ans;
     }
 }

@@ -37,6 +37,7 @@ public class add_friend : MonoBehaviour
         yield return www.SendWebRequest();
 
         Debug.Log(www.downloadHandler.text);
+        www.Dispose();
     }
 
     IEnumerator remove_friends()
@@ -49,5 +50,6 @@ public class add_friend : MonoBehaviour
         yield return www.SendWebRequest();
 
         Debug.Log(www.downloadHandler.text);
+        www.Dispose();
     }
 }

@@ -2,8 +2,8 @@
  * Runs the moderator-led tour of the chat window as a step machine on seq. Each OK click runs the
  * branch for the current seq, revealing, dimming or hiding panels through their CanvasGroups and
  * moving the moderator bubble. Some steps hide OK and wait for the user instead. addToFeed
- * advances seq after a post containing a letter, check_if_liked advances it once the like counter
- * reports 5, and the popup's Done button advances it through feeling_clicked. At seq 9 the
+ * advances seq from 1 after a post containing a letter, check_if_liked advances it once the like
+ * counter reports 5, and the popup's Done button advances it through feeling_clicked. At seq 9 the
  * wait_room scene loads. The feeling buttons switch sprites by click-count parity.
  */
 using System.Collections;
@@ -458,12 +458,13 @@ public class demo_mod : MonoBehaviour
             turn_on(ok.gameObject);
 
             // Raises seq from 1 to 2 so the next OK click starts the like step.
-            seq++;
+            if (seq == 1) seq++;
         }
         else
         {
             change_mod_text("Please type a word!");
             UserField.text = ""; 
+            Destroy(new_chat_post);
         }
 
     }

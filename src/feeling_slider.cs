@@ -68,7 +68,7 @@ public class feeling_slider: MonoBehaviour
 
     void Update()
     {
-        if(gameObject.GetComponent<time_mod>().task == "feels")
+        if(gameObject.GetComponent<time_mod>().task == "feels" && feelings_panel.GetComponent<CanvasGroup>().interactable)
         {
             if(emos_selected.Count > 0)
             {
@@ -126,18 +126,18 @@ public class feeling_slider: MonoBehaviour
     }
 
     // function that opens up the feelings box
-    public void open_feelings()
+    public IEnumerator open_feelings()
     {
         // generate a random time to pause
         float t = Random.Range(3f, 5f);
-        StartCoroutine(pause(t));
+        yield return StartCoroutine(pause(t));
         
         // record the time the feelings panel popsup 
         t0 = TimeManager.Instance.GlobalTime;
         t0_time = Time.realtimeSinceStartup;
 
         // record the timestamp 
-        timestamp_popup = Time.time;
+        timestamp_popup = Time.realtimeSinceStartupAsDouble;
          
         // turn the feelings panel on :)
         feelings_panel.SetActive(true);
@@ -145,8 +145,11 @@ public class feeling_slider: MonoBehaviour
         feelings_panel.GetComponent<CanvasGroup>().interactable = true;
         feelings_panel.GetComponent<CanvasGroup>().blocksRaycasts = true;
         
-        //reset current index
+        //reset current index and the selection
         currentIndex = 0;
+        emos_selected.Clear();
+        emos_selected.Add("happy");
+        happy_click = vhappy_click = sad_click = skull_click = angry_click = 0;
         
     }
 
@@ -333,7 +336,7 @@ public class feeling_slider: MonoBehaviour
 
         if (buttonPressed == done)
         {
-                        
+            feelings_panel.GetComponent<CanvasGroup>().interactable = false;
             t1 = TimeManager.Instance.GlobalTime;
             t1_time = Time.realtimeSinceStartup;
 

@@ -111,7 +111,7 @@ public class load_new_msgs : MonoBehaviour
             l = response.number_likes;
             dl = response.number_dislikes;
             StartCoroutine(connect_likes(last_post));
-        });
+        }).Catch(err => likes_done = true);
 
         yield return new WaitUntil(() => likes_done == true);
 

@@ -79,6 +79,7 @@ public class read_postedtext_demo : MonoBehaviour
         {
 			promptText.text = "Please type a word.";
 			UserField.text = ""; 
+			Destroy(new_chat_post);
 		}
 
     }

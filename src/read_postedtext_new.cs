@@ -300,7 +300,7 @@ public class read_postedtext_new : MonoBehaviour
             
         }
         
-        yield return new WaitUntil(()=>ind == letters.Count);
+        yield return new WaitUntil(()=>ind >= letters.Count);
         
 
     }
@@ -319,7 +319,7 @@ public class read_postedtext_new : MonoBehaviour
 
        if (System.Text.RegularExpressions.Regex.IsMatch(checkText, "[a-z]", System.Text.RegularExpressions.RegexOptions.IgnoreCase) == false)
        {
-            
+            Destroy(new_chat_post);
         }
         else{
         
@@ -392,7 +392,7 @@ public class read_postedtext_new : MonoBehaviour
        foreach (like_button_multi_clicks like in liker)
        {
             like.post_time_stamp = Time.realtimeSinceStartup;
-            like.post_id = postID;
+            like.post_id = new_post_id;
             like.like_number_text.text = "0";
             like.number_of_likes = 0;
             like.self = true ;

@@ -52,7 +52,7 @@ public class register_new : MonoBehaviour
 
         name_input.ActivateInputField();
         
-        submit_button.onClick.AddListener(() => {check_username();});
+        submit_button.onClick.AddListener(() => {if(!clicked) check_username();});
     }
 
     public void checkfor5_prolific()
@@ -161,6 +161,8 @@ public class register_new : MonoBehaviour
             if(www.result != UnityWebRequest.Result.Success)
             {
                 Debug.Log(www.error);
+                yield return new WaitForSeconds(1f);
+                StartCoroutine(GetServerTime());
             }
             else
             
@@ -288,7 +290,7 @@ public class register_new : MonoBehaviour
        {
         while(!roomfound && !room_sent)
         {
-          StartCoroutine(Loop_rooms());
+          yield return StartCoroutine(Loop_rooms());
 
         yield return new WaitForSeconds(2f);
 
@@ -324,12 +326,17 @@ public class register_new : MonoBehaviour
 
       User newUser = new User(username, gender, new_user_id, true, DBManager.chatroom, new_user_id, prolific,unixtime, 100,t);
 
+      bool stored = false;
+      while(!stored)
+      {
       RestClient.Put<User>(new RequestHelper
          {
               Uri = DBManager.og_path + "users/" + new_user_id.ToString() + ".json",
               Body = newUser,
               Timeout = 1
-         });
+         }).Then(response => stored = true);
+      yield return new WaitForSeconds(1.5f);
+      }
 
       unregistered_icon.sprite = registered_icon;
 

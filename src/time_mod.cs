@@ -49,6 +49,8 @@ public class time_mod : MonoBehaviour
 
     private float pause_t0;
 
+    private string pause_task;
+
     public int scene;
 
     public TMP_Text username;
@@ -214,7 +216,7 @@ public class time_mod : MonoBehaviour
             }
         }
 
-        this.gameObject.GetComponent<feeling_slider>().open_feelings();
+        StartCoroutine(this.gameObject.GetComponent<feeling_slider>().open_feelings());
     }
 
     private IEnumerator read_db()
@@ -250,6 +252,7 @@ public class time_mod : MonoBehaviour
     private IEnumerator pause()
     {
         updated = false;
+        pause_task = task;
         task = "pause";
         DBManager.pause = true;
         pause_t0 = Time.realtimeSinceStartup;
@@ -310,7 +313,7 @@ private IEnumerator Send_pause(string button)
         DBManager.pause = false;
         pause_time = pause_time + Time.realtimeSinceStartup - pause_t0;
 
-        task = "chat";
+        task = pause_task;
         yield return null;
     }
 
@@ -799,7 +802,7 @@ private IEnumerator Send_pause(string button)
     }
     private void Update()
     {
-        if (mod.activeSelf && task != "break")
+        if (mod.activeSelf && task != "break" && task != "exit")
         {
             if (Input.GetKeyDown(KeyCode.Return))
             {
@@ -981,6 +984,11 @@ private IEnumerator Send_pause(string button)
             {
                 unixtime = www.downloadHandler.text;
                 servertime = true;
+            }
+            else
+            {
+                yield return new WaitForSeconds(1f);
+                StartCoroutine(GetServerTime());
             }
         }
     }

@@ -83,7 +83,7 @@ public class ChatTests
         Assert.Empty(GameObject.FindGameObjectsWithTag("options"));
 
         world.Put(DBManager.main_path + "done/.json", new Chatdone(1, 1, 5, 0, 0));
-        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 2));
+        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 7));
         world.player.Key(KeyCode.Return);
         Assert.True(world.Until(() => world.Shown("mod_text") == "You will be chatting on the question: " + DBManager.prompts[0, 0], 2));
     }
@@ -92,10 +92,15 @@ public class ChatTests
     public void After_a_chat_come_feelings_two_likability_ratings_the_saved_events_and_the_next_prompt()
     {
         using var world = Chat(2, "chat_fmri");
-        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 190));
+        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 200));
         world.player.Key(KeyCode.RightArrow);
         world.player.Key(KeyCode.Return);
+        world.player.Key(KeyCode.Return);
         Assert.True(world.Until(() => world.Shown("lik_ques") == "how much did you like the other user?", 10));
+        world.player.Click("pauseButton");
+        Assert.True(world.Until(() => Player.Find("resumeButton") != null, 3));
+        world.player.Click("resumeButton");
+        Assert.True(world.Until(() => !DBManager.pause, 3));
         world.player.Key(KeyCode.RightArrow);
         world.player.Key(KeyCode.RightArrow);
         world.player.Frame();
@@ -112,13 +117,20 @@ public class ChatTests
         Assert.Contains(",likability,7,", csv);
         Assert.Contains(",likabilityRev,5,", csv);
         Assert.Equal(csv.Trim().Split('\n').Length - 1, world.Get(Room + "events/1.json").Children().Count());
+
+        world.player.Key(KeyCode.Return);
+        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 200));
+        world.player.Key(KeyCode.RightArrow);
+        world.player.Key(KeyCode.Return);
+        world.player.Wait(1);
+        Assert.Equal(new[] { "happy", "vhappy", "done" }, world.Get(Room + "feelings/2/alice.json").Children().Select(f => (string)f.First["emoji"]));
     }
 
     [Fact]
     public void After_the_last_prompt_and_its_break_the_participant_is_thanked_and_sees_the_last_images()
     {
         using var world = Chat(2, "chat_fmri", 7);
-        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 190));
+        Assert.True(world.Until(() => Player.Find("feelings_panel") != null, 200));
         world.player.Key(KeyCode.Return);
         Assert.True(world.Until(() => Player.Find("likability") != null, 10));
         world.player.Key(KeyCode.Return);
@@ -159,5 +171,7 @@ public class ChatTests
         Assert.Equal("chat", Player.Find("canvas").GetComponent<time_mod>().task);
         world.player.Wait(1.1f);
         Assert.Equal("feels", Player.Find("canvas").GetComponent<time_mod>().task);
+        world.player.Wait(1);
+        Assert.Null(Player.Find("feelings_panel"));
     }
 }

@@ -17,6 +17,8 @@ public class RegistrationTests
     {
         using var world = new World("wait_room");
         Register(world, "alice5", "par123");
+        world.player.Wait(1);
+        world.player.Click("submit_button");
 
         Assert.True(world.Until(() => world.Shown("prompt") == "Waiting to connect you to online participants...", 30));
         Assert.Equal("alice", DBManager.username);
@@ -33,6 +35,21 @@ public class RegistrationTests
         var first = (string[,])World.firstValues.Single(f => f.Item1.Name == "prompts").Item2;
         Assert.Equal(first.Cast<string>().OrderBy(p => p), shuffled.OrderBy(p => p));
         Assert.NotEqual(first.Cast<string>(), shuffled);
+        Assert.Single(EventManager.Instance.SerializeEventsToCsv().Split('\n'), l => l.Contains(",avtars,"));
+    }
+
+    [Fact]
+    public void A_failed_server_time_request_is_sent_again_until_it_succeeds()
+    {
+        using var world = new World("wait_room");
+        string server = Environment.GetEnvironmentVariable("UNITY_STUB_SERVER");
+        Environment.SetEnvironmentVariable("UNITY_STUB_SERVER", "http://127.0.0.1:1");
+        Register(world, "alice", "par1");
+        world.player.Wait(8);
+        Environment.SetEnvironmentVariable("UNITY_STUB_SERVER", server);
+
+        Assert.True(world.Until(() => world.Shown("prompt") == "Waiting to connect you to online participants...", 10));
+        Assert.True(long.Parse((string)world.Get(Room1 + "users/2.json")["utime"]) > 1_700_000_000);
     }
 
     [Fact]
@@ -53,11 +70,12 @@ public class RegistrationTests
     {
         using var world = new World("wait_room");
         world.Put(Room1 + "users/2.json", new { userName = "earlier" });
+        world.Put("https://your-project-chat2.firebaseio.com/users/2.json", new { userName = "earlier" });
         Register(world, "alice", "par9");
 
         Assert.True(world.Until(() => world.Shown("prompt") == "Waiting to connect you to online participants...", 30));
-        Assert.Equal(2, DBManager.chatroom);
-        Assert.Equal("alice", (string)world.Get("https://your-project-chat2.firebaseio.com/users/2.json")["userName"]);
+        Assert.Equal(3, DBManager.chatroom);
+        Assert.Equal("alice", (string)world.Get("https://your-project-chat3.firebaseio.com/users/2.json")["userName"]);
     }
 
     [Theory]

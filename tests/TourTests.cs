@@ -32,6 +32,20 @@ public class TourTests
     }
 
     [Fact]
+    public void A_second_post_during_the_like_steps_skips_no_step()
+    {
+        using var world = new World("demo");
+        world.player.Click("ok");
+        world.player.Click("ok");
+        world.player.Type("UserField", "hi there");
+        world.player.Click("send");
+        world.player.Type("UserField", "and again");
+        world.player.Click("send");
+        world.player.Click("ok");
+        Assert.Equal("Let us try to Like the message now. Click it once.", world.Shown("mod_text"));
+    }
+
+    [Fact]
     public void The_prompt_tour_goes_from_a_post_and_its_likes_to_the_feelings_popup_and_the_chat()
     {
         using var world = new World("prompt_demo");
