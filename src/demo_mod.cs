@@ -435,9 +435,9 @@ public class demo_mod : MonoBehaviour
 
             images = new_chat_post.GetComponentsInChildren<Image>();
 
-            // The fifth Image in the post's hierarchy becomes like_highlight, so the prefab's
+            // The fifth Image in the first post's hierarchy becomes like_highlight, so the prefab's
             // child order must keep that Image in that place.
-            like_highlight = images[4];
+            if (seq == 1) like_highlight = images[4];
 
             new_chat_post.GetComponentInChildren<like_demo>().like_number_text.text = "0";
 

@@ -43,6 +43,8 @@ public class TourTests
         world.player.Click("send");
         world.player.Click("ok");
         Assert.Equal("Let us try to Like the message now. Click it once.", world.Shown("mod_text"));
+        var lit = UnityEngine.GameObject.FindGameObjectsWithTag("post").Single(p => p.GetComponentsInChildren<UnityEngine.UI.Image>().Any(i => i.gameObject.name == "highlight" && i.GetComponent<UnityEngine.CanvasGroup>().alpha > 0));
+        Assert.Equal("hi there", lit.GetComponentsInChildren<TMPro.TMP_Text>()[1].text);
     }
 
     [Fact]
