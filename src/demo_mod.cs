@@ -410,15 +410,11 @@ public class demo_mod : MonoBehaviour
 
         // The post is instantiated under feedPanel before the text is checked; its first two
         // TextMeshProUGUI children receive the username and the typed text.
-        new_chat_post = GameObject.Instantiate(chat_post, pos, transform.rotation) as GameObject;
+        new_chat_post = GameObject.Instantiate(chat_post, pos, transform.rotation);
 
         new_chat_post.transform.SetParent(feedPanel.transform, false);
 
-        TMP_Text[] texts;
-
-        TMP_Text[] texts2 = new_chat_post.GetComponentsInChildren<TextMeshProUGUI>();
-
-        texts = texts2;
+        TMP_Text[] texts = new_chat_post.GetComponentsInChildren<TextMeshProUGUI>();
 
         // Accepts only text with at least one Latin letter in either case: "hi 2" passes, "42!"
         // does not.

@@ -46,7 +46,7 @@ public class load_chat_msgs : MonoBehaviour
     {
         //make a first prompt
         Vector3 temp = new Vector3(0, 0, 0);
-        GameObject new_post = (GameObject)Instantiate(profile_post, temp, transform.rotation);
+        GameObject new_post = Instantiate(profile_post, temp, transform.rotation);
         new_post.transform.SetParent(profilepanel.transform, false);
         TextMeshProUGUI display = new_post.GetComponentInChildren<TextMeshProUGUI>();
         display.text = input;

@@ -252,7 +252,7 @@ public class load_new_msgs : MonoBehaviour
         DBManager.last_post_id = post.postID;
 
         Vector3 temp = new Vector3(0, 0, 0);
-        GameObject new_chat_post = (GameObject)Instantiate(chat_post, temp, transform.rotation);
+        GameObject new_chat_post = Instantiate(chat_post, temp, transform.rotation);
         new_chat_post.transform.SetParent(feedPanel.transform, false);
 
         TextMeshProUGUI[] display = new_chat_post.GetComponentsInChildren<TextMeshProUGUI>();

@@ -41,15 +41,11 @@ public class read_postedtext_demo : MonoBehaviour
     {
 		Vector3 pos = new Vector3(0,0,0);
 
-		GameObject new_chat_post = GameObject.Instantiate(chat_post, pos, transform.rotation) as GameObject;
+		GameObject new_chat_post = GameObject.Instantiate(chat_post, pos, transform.rotation);
 
 		new_chat_post.transform.SetParent(feedPanel.transform, false);
 
-		TMP_Text[] texts;
-
-		TMP_Text[] texts2 = new_chat_post.GetComponentsInChildren<TextMeshProUGUI>();
-
-		texts = texts2;
+		TMP_Text[] texts = new_chat_post.GetComponentsInChildren<TextMeshProUGUI>();
 
 		// Accepts only text with at least one Latin letter in either case; otherwise the prompt
 		// asks for a word and the field is cleared.

@@ -312,8 +312,7 @@ public class read_postedtext_new : MonoBehaviour
        GameObject new_chat_post = Instantiate(chat_post, pos1, transform.rotation);      
        new_chat_post.transform.SetParent(feedPanel.transform, false);
 
-       TMPro.TMP_Text[] textElements = new_chat_post.GetComponentsInChildren<TMPro.TextMeshProUGUI>();
-       TMPro.TMP_Text[] complete_text = textElements; 
+       TMPro.TMP_Text[] complete_text = new_chat_post.GetComponentsInChildren<TMPro.TextMeshProUGUI>();
 
        string checkText = UserPostText.text;
 
