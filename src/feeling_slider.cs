@@ -206,12 +206,11 @@ public class feeling_slider: MonoBehaviour
     public void send_feelings_todb(string emoji, double timestamp_clicked)
     {
         double reaction = (timestamp_clicked - timestamp_popup);
-        int prompt_id_ = DBManager.prompt_id;
 
-        Feelings feelingsjson = new Feelings(emoji,timestamp_clicked, timestamp_popup, reaction, DBManager.user_id, prompt_id_, DBManager.prolific,
+        Feelings feelingsjson = new Feelings(emoji,timestamp_clicked, timestamp_popup, reaction, DBManager.user_id, DBManager.prompt_id, DBManager.prolific,
                                           DBManager.order1[DBManager.prompt_id-1], DBManager.order2[DBManager.prompt_id-1]);
         
-        Proyecto26.RestClient.Post<Feelings>(DBManager.path + "feelings/" +prompt_id_+ "/"+ DBManager.username + "/.json", feelingsjson);
+        Proyecto26.RestClient.Post<Feelings>(DBManager.path + "feelings/" +DBManager.prompt_id+ "/"+ DBManager.username + "/.json", feelingsjson);
     }
 
     // function that handles when each button is called

@@ -46,7 +46,6 @@ public class like_button_multi_clicks : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.UpArrow))
         {
             float end_time = TimeManager.Instance.GlobalTime;
-            float end_time2 = Time.realtimeSinceStartup;
             if (like == true)
             {
                 update_likes(Time.realtimeSinceStartup, end_time);
@@ -55,7 +54,6 @@ public class like_button_multi_clicks : MonoBehaviour
         if (Input.GetKeyDown(KeyCode.DownArrow))
         {
             float end_time = TimeManager.Instance.GlobalTime;
-            float end_time2 = Time.realtimeSinceStartup;
             if (like == false)
             {
                 update_likes(Time.realtimeSinceStartup, end_time);

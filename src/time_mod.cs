@@ -529,7 +529,6 @@ private IEnumerator Send_pause(string button)
 
             foreach (var time in times)
             {
-                var qst = times[ind];
                 Likability likab = new Likability(DBManager.prolific, likes[ind], times[ind], order, DBManager.prompt_id, DBManager.order1[DBManager.prompt_id-1], DBManager.order2[DBManager.prompt_id-1], DBManager.likabilityEventID);
                 RestClient.Post<Letters>(DBManager.og_path + "likability/" + p_id + ".json", likab);
                 ind = ind + 1;
