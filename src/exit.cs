@@ -40,7 +40,7 @@ public class exit : MonoBehaviour
         // The record goes to a per-user logout path built from DBManager.path and og_user_id; the
         // Put is not awaited, and the page opens after a fixed 2-second real-time wait rather than
         // when the Put completes.
-        RestClient.Put<User>(DBManager.path + "logout/" + DBManager.og_user_id + ".json", new_end);
+        RestClient.Put<Exitclass>(DBManager.path + "logout/" + DBManager.og_user_id + ".json", new_end);
 
         yield return new WaitForSecondsRealtime(2);
 

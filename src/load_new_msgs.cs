@@ -164,8 +164,8 @@ public class load_new_msgs : MonoBehaviour
 
         if (dl > 0)
         {
-            float t_start_time = TimeManager.Instance.GlobalTime;
-            float t_start = Time.realtimeSinceStartup;
+            float t_start = TimeManager.Instance.GlobalTime;
+            float t_start_time = Time.realtimeSinceStartup;
 
             for (int n = 1; n < dl + 1; n++)
             {
@@ -180,7 +180,7 @@ public class load_new_msgs : MonoBehaviour
             likes_done = true;
             float t_end = TimeManager.Instance.GlobalTime;
             float t_end_time = Time.realtimeSinceStartup;
-            EventManager.Instance.LogEvent(post_id, "dislikesReceived", dl.ToString(), t_start_time, t_end, t_start, t_end_time);
+            EventManager.Instance.LogEvent(post_id, "dislikesReceived", dl.ToString(), t_start, t_end, t_start_time, t_end_time);
         }
         yield return new WaitForSecondsRealtime(5f);
         yield return StartCoroutine(sendtodb_likes(post_id));

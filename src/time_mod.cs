@@ -530,7 +530,7 @@ private IEnumerator Send_pause(string button)
             foreach (var time in times)
             {
                 Likability likab = new Likability(DBManager.prolific, likes[ind], times[ind], order, DBManager.prompt_id, DBManager.order1[DBManager.prompt_id-1], DBManager.order2[DBManager.prompt_id-1], DBManager.likabilityEventID);
-                RestClient.Post<Letters>(DBManager.og_path + "likability/" + p_id + ".json", likab);
+                RestClient.Post<Likability>(DBManager.og_path + "likability/" + p_id + ".json", likab);
                 ind = ind + 1;
             }
 
