@@ -96,7 +96,7 @@ public class register_new : MonoBehaviour
 
        if (Input.GetKeyDown(KeyCode.Alpha5))
        {   
-        if(DBManager.first5 == -0f)
+        if(DBManager.first5 == 0f)
         {
             DBManager.first5 = Time.realtimeSinceStartup;
             DBManager.first5_t1 = Time.time;
@@ -199,7 +199,7 @@ public class register_new : MonoBehaviour
 
          if (prolific.Contains("alphapar"))
          {
-             DBManager.user_id = 2;
+             DBManager.user_id = DBManager.subj_id;
              DBManager.path = "https://your-project-default-rtdb.firebaseio.com/";
              DBManager.og_path = "https://your-project-default-rtdb.firebaseio.com/";
          }
@@ -212,7 +212,7 @@ public class register_new : MonoBehaviour
         
          else if (prolific.Contains("betapar"))
          {
-             DBManager.user_id = 2;
+             DBManager.user_id = DBManager.subj_id;
              DBManager.path = "https://your-project-1.firebaseio.com/";
              DBManager.og_path = "https://your-project-1.firebaseio.com/";
          }
@@ -225,7 +225,7 @@ public class register_new : MonoBehaviour
          else if (prolific.Contains("par"))
          {
              RestClient.Delete(DBManager.main_path + ".json");
-             DBManager.user_id = 2;
+             DBManager.user_id = DBManager.subj_id;
              DBManager.path = "https://your-project-test.firebaseio.com/";
              DBManager.og_path = "https://your-project-test.firebaseio.com/";
          }
@@ -238,7 +238,7 @@ public class register_new : MonoBehaviour
 
          else if (prolific.Contains("demo"))
          {
-             DBManager.user_id = 2;
+             DBManager.user_id = DBManager.subj_id;
              DBManager.demo = true;
              DBManager.prompts = DBManager.prompts_demo;
              DBManager.order1 = DBManager.order1_demo;
