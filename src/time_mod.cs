@@ -199,8 +199,7 @@ public class time_mod : MonoBehaviour
 
         foreground_image.SetActive(true);
 
-        var karma_dis_l = new List<int> { 0, 2, 4, 0, 2, 4 };
-        DBManager.karma_dis = karma_dis_l;
+        DBManager.karma_dis = new List<int> { 0, 2, 4, 0, 2, 4 };
 
         foreground_image.SetActive(true);
 
@@ -730,8 +729,7 @@ private IEnumerator Send_pause(string button)
 
         pause_time = 0f;
 
-        var karma_dis_l = new List<int> { 0, 2, 4, 0, 2, 4 };
-        DBManager.karma_dis = karma_dis_l;
+        DBManager.karma_dis = new List<int> { 0, 2, 4, 0, 2, 4 };
 
         UserField.text = "";
         this.gameObject.GetComponent<load_new_msgs>().enabled = true;
